@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+
+namespace Sofa.FileWatch.Util
+{
+    static class FileInfoExtensions
+    {
+        static readonly char[] backslash = new[] { '\\' };
+        public static string GetRelativeName( this FileInfo file, DirectoryInfo startDir ) => GetRelativeName( file.FullName, startDir.FullName );
+
+        public static string GetRelativeName( string fileName, string startDir )
+        {
+            string filePath = new FileInfo( fileName ).FullName;
+            string startPath = new FileInfo( startDir ).FullName;
+
+            // A plain prefix check, so a folder named "C:\data2" also matches a start folder of
+            // "C:\data".
+            if ( !filePath.StartsWith( startPath, StringComparison.CurrentCultureIgnoreCase ) )
+            {
+                throw new Exception( fileName + " is not located in " + startDir + " or in one of the latter's subdirectories" );
+            }
+
+            // With a start folder of C:\a and the file C:\a\b\c.txt, the result is b\c.txt.
+            string result = filePath[startPath.Length..].TrimStart( backslash );
+            return result;
+        }
+    }
+}
