@@ -8,7 +8,8 @@ namespace Sofa.FileWatch
         Created,
         Changed,
         Deleted,
-        Moved
+        Moved,
+        None
     }
 
     public enum ChangedFileType

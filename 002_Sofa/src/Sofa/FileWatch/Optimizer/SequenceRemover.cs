@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Sofa.FileWatch.Util;
+using Sofa.Util.Collections;
 
 namespace Sofa.FileWatch.Optimizer
 {
@@ -22,7 +23,7 @@ namespace Sofa.FileWatch.Optimizer
                     .SelectMany( ReplaceMove )
                     .ToArray();
 
-            var fileMoves = new SortedList2<string, UpdateEvents>() { DefaultValue = () => new UpdateEvents() };
+            var fileMoves = new SortedLazyList<string, UpdateEvents>() { DefaultValue = () => new UpdateEvents() };
             foreach ( var updateEvent in updateEvents ) fileMoves[updateEvent.FullPath].Add( updateEvent );
             foreach ( var fullPath in fileMoves ) fullPath.Value.MarkEvents();
             // Returns one event per path, keeping the order in which each path's last event

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace Sofa.FileWatch.Util
+namespace Sofa.Util.Collections
 {
-    public class SortedList2<TKey, TValue> : SortedList<TKey, TValue>
+    public class SortedLazyList<TKey, TValue> : SortedList<TKey, TValue>
         where TKey : notnull
     {
         /// <summary>

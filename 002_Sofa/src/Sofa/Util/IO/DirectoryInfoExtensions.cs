@@ -1,9 +1,9 @@
 using System.IO;
 using System.Linq;
 
-namespace Sofa.FileWatch.Util
+namespace Sofa.Util.IO
 {
-    static class DirectoryInfoExtensions
+    public static class DirectoryInfoExtensions
     {
         public static DirectoryInfo SubDirectory( this DirectoryInfo directory, string subDirectoryName )
         {
@@ -15,13 +15,16 @@ namespace Sofa.FileWatch.Util
             return new FileInfo( Path.Combine( directory.FullName, fileName ) );
         }
 
-        public static void CreateIfNotExists( this DirectoryInfo directory )
+        public static DirectoryInfo CreateIfNotExists( this DirectoryInfo directory )
         {
             if ( !directory.Exists )
             {
                 directory.Create();
             }
+            return directory;
         }
+
+        public static bool EqualByName( this DirectoryInfo directory, DirectoryInfo? other ) => DirectoryLib.NamesEqual( directory.FullName, other?.FullName );
 
         public static void DeleteIfEmpty( this DirectoryInfo directory )
         {

@@ -1,0 +1,7 @@
+namespace Sofa.CliArguments
+{
+    public class Arguments
+    {
+        public string[] AsArray { get; set; } = [];
+    }
+}

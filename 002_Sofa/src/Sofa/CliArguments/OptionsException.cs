@@ -1,0 +1,9 @@
+using System;
+
+namespace Sofa.CliArguments
+{
+    public class OptionsException : Exception
+    {
+        public OptionsException( string message ) : base( message ) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sofa.Log
+{
+    public interface ILogger
+    {
+        void Debug( string message );
+    }
+}
