@@ -3,7 +3,6 @@ using PhotoSpeedy.Img;
 using PhotoSpeedy.Util;
 using Microsoft.Extensions.Logging;
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -64,7 +63,7 @@ public class AppCoordinator
         {
             Stopwatch sw = new Stopwatch("ExpandToDirectoryAsync", _logger);
             var node = (await _directoryService.ExpandToDirectoryAsync(directory.FullName, cancellationToken))
-                .LastOrDefault();
+                ?.LastOrDefault();
             sw.Lap();
 
             /*
@@ -88,7 +87,7 @@ public class AppCoordinator
         await directoryTimer.DoWhenSettledAsync(async () =>
         {
             var node = (await _directoryService.ExpandToDirectoryAsync(imageFile.File.Directory.FullName!, cancellationToken))
-                .LastOrDefault();
+                ?.LastOrDefault();
             if (node != null)
             {
                 node.ImageIterator.Move(imageFile);

@@ -54,7 +54,7 @@ namespace PhotoSpeedy.FileSystem {
 
             var cleanupFilesDebouncer =
                 new SettleTimer().SetSettleTime(1000).PeriodicallyProcess(activeWatchers.Select(keyValPair => keyValPair.Value));
-            _ = cleanupFilesDebouncer.Run(shutdownHelper.ShutdownToken);
+            cleanupFilesDebouncer.Run(shutdownHelper.ShutdownToken);
         }
 
         #endregion // Constructors
@@ -79,7 +79,7 @@ namespace PhotoSpeedy.FileSystem {
                 return;
             }
 
-            var watcher = new StandardFileSystemWatcher(directory, includeSubDirectories: false);
+            var watcher = new StandardFileSystemWatcher(directory, includeSubdirectories: false);
 
             // Create the event debouncer, which will separate out and fire bursts of events.
             var settledEvents = new SettledFileWatcher(watcher, new DuplicatesRemover(false));

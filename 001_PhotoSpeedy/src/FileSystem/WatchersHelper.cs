@@ -54,7 +54,7 @@ public class WatchersHelper
             {
                 // Each node is watched non-recursively; child directories in view get their own
                 // watcher through their own node.
-                _watchers.StartWatching(node.Directory, recursive: false);
+                _watchers.StartWatching(node.Directory);
             }
 
             // The snapshot is rebuilt from _nodesToWatch, so duplicates collapse and the next

@@ -58,7 +58,7 @@ public class ImageNavigator
 
     private void ImageIterator_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(currentNode!.ImageIterator.Current))
+        if (e.PropertyName == nameof(ImageIterator.Current))
         {
             logger.LogDebug($"Load image {currentNode.ImageIterator.Current}");
             // Passes refresh so a changed picture is loaded even while another load for the same

@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PhotoSpeedy.Coordination;
 using PhotoSpeedy.FileSystem;
+using PhotoSpeedy.Helpers;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
@@ -15,6 +16,7 @@ namespace PhotoSpeedy.Search
     {
         private readonly DirectoryService directoryService;
         private readonly AppCoordinator appCoordinator;
+        private readonly ShutdownHelper shutdownHelper;
         /// <summary>
         /// Text captured when the box gains focus. LostFocus compares against it to decide whether
         /// to navigate, and restores it when the typed folder does not exist.
@@ -26,10 +28,11 @@ namespace PhotoSpeedy.Search
         /// </summary>
         /// <param name="directoryService">Ein <see cref="DirectoryService"/>.</param>
         /// <param name="appCoordinator">Ein <see cref="AppCoordinator"/>.</param>
-        public SearchService(DirectoryService directoryService, AppCoordinator appCoordinator)
+        public SearchService(DirectoryService directoryService, AppCoordinator appCoordinator, ShutdownHelper shutdownHelper)
         {
             this.directoryService = directoryService;
             this.appCoordinator = appCoordinator;
+            this.shutdownHelper = shutdownHelper;
 
             // Keeps the box in step with the tree. Every change of the current directory
             // overwrites SearchText, including text the user is still typing.
@@ -108,10 +111,10 @@ namespace PhotoSpeedy.Search
                 {
                     // The last node returned is the navigation target. An empty result leaves the
                     // current node unchanged.
-                    var targetNode = (await directoryService.ExpandToDirectoryAsync(SearchText)).LastOrDefault();
+                    var targetNode = (await directoryService.ExpandToDirectoryAsync(SearchText, shutdownHelper.ShutdownToken)).LastOrDefault();
                     if (targetNode != null)
                     {
-                        await appCoordinator.ChangeNodeAsync(targetNode, true);
+                        await appCoordinator.ChangeNodeAsync(targetNode, true, shutdownHelper.ShutdownToken);
                     }
                 }
                 else
