@@ -67,7 +67,7 @@ public partial class MainWindow : Window
         viewModel.PropertyChanged += ViewModel_PropertyChanged;
     }
 
-    private async void Window_Loaded(object sender, RoutedEventArgs e)
+    private void Window_Loaded(object sender, RoutedEventArgs e)
     {
         directoryTree.Focus();
 
@@ -80,11 +80,11 @@ public partial class MainWindow : Window
 
         if (File.Exists(lastImage))
         {
-            await appCoordinator.SelectImageAsync(new ImageFile(new FileInfo(lastImage)), shutdownToken);
+            Run(() => appCoordinator.SelectImageAsync(new ImageFile(new FileInfo(lastImage)), shutdownToken));
         }
         else
         {
-            await appCoordinator.SelectDirectoryAsync(new DirectoryInfo(lastImage), shutdownToken);
+            Run(() => appCoordinator.SelectDirectoryAsync(new DirectoryInfo(lastImage), shutdownToken));
         }
     }
 
@@ -129,50 +129,68 @@ public partial class MainWindow : Window
     private static DirectoryKeyControlType ControlType(RoutedEventArgs e)
         => e.OriginalSource is TextBox ? DirectoryKeyControlType.TextBox : DirectoryKeyControlType.TreeView;
 
-    private async void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+    /// <summary>
+    /// Runs the work of an event handler. Work that a newer step cancelled (a picture's loads give
+    /// way to the next picture's) just ends.
+    /// </summary>
+    private static async void Run(Func<Task> work)
+    {
+        try
+        {
+            await work();
+        }
+        catch (OperationCanceledException)
+        {
+        }
+    }
+
+    private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
     {
         if (FromSearchBox(e))
         {
             return;
         }
 
-        await directoryKeyNavigator.HandlePreviewKeyDownAsync(ControlType(e), e, shutdownToken);
-        if (!e.Handled && directoryKeyNavigator.NavigatorMode == DirectoryKeyNavigatorMode.Normal)
+        Run(async () =>
         {
-            await imageKeyNavigator.HandleKeyDownAsync(e);
-        }
+            await directoryKeyNavigator.HandlePreviewKeyDownAsync(ControlType(e), e, shutdownToken);
+            if (!e.Handled && directoryKeyNavigator.NavigatorMode == DirectoryKeyNavigatorMode.Normal)
+            {
+                await imageKeyNavigator.HandleKeyDownAsync(e);
+            }
+        });
     }
 
-    private async void Window_KeyDown(object sender, KeyEventArgs e)
+    private void Window_KeyDown(object sender, KeyEventArgs e)
     {
         if (!FromSearchBox(e))
         {
-            await directoryKeyNavigator.HandleKeyDownAsync(ControlType(e), e, shutdownToken);
+            Run(() => directoryKeyNavigator.HandleKeyDownAsync(ControlType(e), e, shutdownToken));
         }
     }
 
-    private async void Window_PreviewTextInput(object sender, TextCompositionEventArgs e)
+    private void Window_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
         if (!FromSearchBox(e))
         {
-            await directoryKeyNavigator.HandlePreviewTextInputAsync(e, shutdownToken);
+            Run(() => directoryKeyNavigator.HandlePreviewTextInputAsync(e, shutdownToken));
         }
     }
 
     /// <summary>
     /// A selection by arrow key or mouse; one made by the coordinator is current already.
     /// </summary>
-    private async void DirectoryTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+    private void DirectoryTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
     {
         if (e.NewValue is DirectoryNode node && node != viewModel.DirectoryService.CurrentNode)
         {
-            await appCoordinator.ChangeNodeAsync(node, selectNode: false, shutdownToken);
+            Run(() => appCoordinator.ChangeNodeAsync(node, selectNode: false, shutdownToken));
         }
     }
 
-    private async void BackwardButton_Click(object sender, RoutedEventArgs e) => await imageNavigator.BackwardAsync();
+    private void BackwardButton_Click(object sender, RoutedEventArgs e) => Run(imageNavigator.BackwardAsync);
 
-    private async void ForwardButton_Click(object sender, RoutedEventArgs e) => await imageNavigator.ForwardAsync();
+    private void ForwardButton_Click(object sender, RoutedEventArgs e) => Run(imageNavigator.ForwardAsync);
 
     private void SearchBox_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) => searchService.GotKeyboardFocusCommand.Execute(null);
 
