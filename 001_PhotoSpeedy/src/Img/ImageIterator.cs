@@ -72,12 +72,12 @@ public class ImageIterator : INotifyPropertyChanged
         ImageFile? before, after;
         lock (monitor)
         {
-            before = CurrentUnlocked();
+            before = Current;
             var known = (imageFiles ?? []).ToDictionary(file => file, file => file);
             imageFiles = ReadImageFiles().Select(file => known.GetValueOrDefault(file, file)).ToList();
             var index = before is null ? -1 : imageFiles.IndexOf(before);
             currentIndex = Clamp(index >= 0 ? index : currentIndex);
-            after = CurrentUnlocked();
+            after = Current;
         }
         if (!ReferenceEquals(before, after))
         {
@@ -181,8 +181,6 @@ public class ImageIterator : INotifyPropertyChanged
             return index >= 0 && index < Files.Count ? Files[index] : null;
         }
     }
-
-    private ImageFile? CurrentUnlocked() => currentIndex >= 0 && currentIndex < Files.Count ? Files[currentIndex] : null;
 
     private int Clamp(int index) => Math.Max(0, Math.Min(index, Files.Count - 1));
 

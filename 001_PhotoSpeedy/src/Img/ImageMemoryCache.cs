@@ -9,14 +9,14 @@ namespace PhotoSpeedy.Img;
 public class ImageMemoryCache(ImageMetadataStore imageMetadataStore) : IImageCache
 {
     private const int capacity = 5;
-    private readonly List<(ImageFile File, DateTime LastWriteTimeUtc, ImageLoaded Image)> entries = [];
+    private readonly List<(DateTime LastWriteTimeUtc, ImageLoaded Image)> entries = [];
 
     public Task<(bool, ImageLoaded)> TryGetImageAsync(ImageFile imageFile, CancellationToken cancellationToken)
     {
         var lastWriteTimeUtc = File.GetLastWriteTimeUtc(imageFile.FullName);
         lock (entries)
         {
-            var index = entries.FindIndex(entry => entry.File.Equals(imageFile) && entry.LastWriteTimeUtc == lastWriteTimeUtc);
+            var index = entries.FindIndex(entry => entry.Image.ImageFile.Equals(imageFile) && entry.LastWriteTimeUtc == lastWriteTimeUtc);
             if (index < 0)
             {
                 return Task.FromResult((false, (ImageLoaded)null!));
@@ -38,8 +38,8 @@ public class ImageMemoryCache(ImageMetadataStore imageMetadataStore) : IImageCac
         var loaded = new ImageLoaded(image, imageMetadataStore.GetMetadata(imageFile));
         lock (entries)
         {
-            entries.RemoveAll(entry => entry.File.Equals(imageFile));
-            entries.Add((imageFile, lastWriteTimeUtc, loaded));
+            entries.RemoveAll(entry => entry.Image.ImageFile.Equals(imageFile));
+            entries.Add((lastWriteTimeUtc, loaded));
             if (entries.Count > capacity)
             {
                 entries.RemoveAt(0);
