@@ -1,3 +1,5 @@
+using ImageMagick;
+
 namespace PhotoSpeedy.Img;
 
 /// <summary>
@@ -26,7 +28,15 @@ public class ImageLoader(ImageMemoryCache imageMemoryCache, ImageFileCache image
         var (found, image) = await cache.TryGetImageAsync(imageFile, cancellationToken);
         if (!found)
         {
-            await cache.AddImageAsync(imageFile, cancellationToken);
+            try
+            {
+                await cache.AddImageAsync(imageFile, cancellationToken);
+            }
+            catch (MagickException)
+            {
+                // A file that ImageMagick cannot read, a broken or half-copied one, is no picture.
+                return null;
+            }
             (found, image) = await cache.TryGetImageAsync(imageFile, cancellationToken);
         }
         return found ? image : null;

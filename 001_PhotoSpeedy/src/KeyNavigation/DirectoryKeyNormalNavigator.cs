@@ -164,17 +164,15 @@ public class DirectoryKeyNormalNavigator : DirectoryKeyNavigatorBase, IDirectory
             {
                 e.Handled = true;
                 var cur = SelectedNode;
-                // The null-forgiving operator assumes the selected node always has a parent in the
-                // tree.
-                var parent = treeView.GetParentOf(cur)!;
-                await NavigateToNode(parent.Children.FirstOrDefault());
+                var parent = treeView.GetParentOf(cur);
+                await NavigateToNode(parent?.Children.FirstOrDefault());
             }
             if (e.Key == Key.End)
             {
                 e.Handled = true;
                 var cur = SelectedNode;
-                var parent = treeView.GetParentOf(cur)!;
-                await NavigateToNode(parent.Children.LastOrDefault());
+                var parent = treeView.GetParentOf(cur);
+                await NavigateToNode(parent?.Children.LastOrDefault());
             }
         }
         if (e.PressedExactly(ModifierKeys.Control))

@@ -77,4 +77,18 @@ public class ImageLoaderTests
         Assert.Equal("80 x 60", (await loader.LoadPreviewAsync(imageFile))!.ImageInfoString);
         Assert.Equal("80 x 60", (await loader.LoadFullImageAsync(imageFile))!.ImageInfoString);
     }
+
+    [Fact]
+    public async Task BrokenFile_GivesNoPicture_AndTheNextStillLoads()
+    {
+        var broken = new ImageFile(new FileInfo(Path.Combine(folder.FullName, "kaputt.jpg")));
+        File.WriteAllText(broken.FullName, "kein Bild");
+        var good = new ImageFile(TestFiles.Picture(folder, "gut.jpg"));
+        var loader = NewLoader();
+
+        Assert.Null(await loader.LoadPreviewAsync(broken));
+        Assert.Null(await loader.LoadFullImageAsync(broken));
+        Assert.NotNull(await loader.LoadPreviewAsync(good));
+        Assert.NotNull(await loader.LoadFullImageAsync(good));
+    }
 }
