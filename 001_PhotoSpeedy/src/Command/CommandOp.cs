@@ -18,10 +18,19 @@ namespace PhotoSpeedy.Command {
 
 		public async Task DoAsync(ICommand command, CancellationToken cancellationToken) {
 			// The command is pushed and announced before it runs, so undo is offered while it is
-			// still in progress.
+			// still in progress. A command that fails leaves nothing to undo and is taken off again.
 			lastCommands.Push(command);
 			OnPropertyChanged(nameof(UndoCommandAvailable));
-			await command.DoAsync(cancellationToken);
+			try {
+				await command.DoAsync(cancellationToken);
+			}
+			catch {
+				if (lastCommands.TryPeek(out var last) && last == command) {
+					lastCommands.Pop();
+					OnPropertyChanged(nameof(UndoCommandAvailable));
+				}
+				throw;
+			}
 		}
 
 		public async Task UndoAsync(CancellationToken cancellationToken) {

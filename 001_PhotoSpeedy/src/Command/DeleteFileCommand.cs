@@ -47,13 +47,12 @@ public class DeleteFileCommand : PhotoSpeedy.Command.ICommand
         RecycleBin.ForCurrentUser().Restore(_file.FullName);
         // Expands to the file's folder in case the user has since moved elsewhere in the tree.
         var node = (await directoryService.ExpandToDirectoryAsync(_file.Directory!.FullName, CancellationToken.None))
-            .LastOrDefault();
+            ?.LastOrDefault();
         if (node != null)
         {
             await appCoordinator.ChangeNodeAsync(node, selectNode: true, cancellationToken);
         }
-        // Runs after the node change, so CurrentNode is the restored file's folder whenever that
-        // folder was found.
-        directoryService.CurrentNode!.ImageIterator.FileCreated(_file);
+        // The restored file goes to its own folder's list, where that folder was found.
+        node?.ImageIterator.FileCreated(_file);
     }
 }

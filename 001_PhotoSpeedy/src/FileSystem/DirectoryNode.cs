@@ -143,6 +143,12 @@ namespace PhotoSpeedy.FileSystem
 
                 directory = value;
 
+                // Loaded subfolders moved along with this folder; their nodes follow to the new path.
+                foreach (var child in Children.Where(child => child != null))
+                {
+                    child.Directory = value.SubDirectory(child.Name);
+                }
+
                 OnPropertyChanged(nameof(Directory));
                 OnPropertyChanged(nameof(Name));
                 OnPropertyChanged(nameof(DirectoryFullName));
@@ -159,6 +165,9 @@ namespace PhotoSpeedy.FileSystem
                 return; // no change
 
             var newDirectory = Directory.Parent!.SubDirectory(newDirectoryName);
+            // Another folder already has the name, so nothing can move and the node keeps its folder.
+            if (newDirectory.Exists)
+                return;
 
             Directory = newDirectory; // this moves the directory on disk and raises the property change notifications
         }

@@ -22,8 +22,9 @@ namespace PhotoSpeedy.FileSystem
             this.appCoordinator = appCoordinator;
             // This query is lazy, so each time the helper enumerates it, the set reflects the tree
             // at that moment. The IsExpanded test repeats what the walk already does, and the
-            // current node counts only when it sits in an expanded branch.
-            var expandedDirectories = directoryService.DirectoryTree.GetExpandedNodes().Where(node => node.IsExpanded || node == directoryService.CurrentNode);
+            // current node counts only when it sits in an expanded branch. The walk's null
+            // placeholders are passed over.
+            var expandedDirectories = directoryService.DirectoryTree.GetExpandedNodes().Where(node => node != null && (node.IsExpanded || node == directoryService.CurrentNode));
 
             watcherHelper = new WatchersHelper(watchers, expandedDirectories);
 
@@ -59,9 +60,10 @@ namespace PhotoSpeedy.FileSystem
         {
             DirectoryNode? node = null;
 
-            // Find parent in the tree and add the new subdirectory
+            // Find parent in the tree and add the new subdirectory. A parent whose subfolders are
+            // not read yet reads the new one when it is first expanded.
             var parentNode = FindNodeByPath(directory.Parent);
-            if (parentNode != null)
+            if (parentNode != null && !parentNode.Children.Contains(null))
             {
                 DispatcherHelper.Invoke(() =>
                 {
@@ -77,7 +79,8 @@ namespace PhotoSpeedy.FileSystem
         {
             if (e.Type == ChangedFileType.File)
             {
-                directoryService.CurrentNode?.ImageIterator?.FileChanged(new FileInfo(e.FullPath));
+                var changedFile = new FileInfo(e.FullPath);
+                FindNodeByPath(changedFile.Directory)?.ImageIterator?.FileChanged(changedFile);
             }
         }
 
@@ -106,7 +109,7 @@ namespace PhotoSpeedy.FileSystem
         private void OnDeleted(object sender, ChangedFileEvent e)
         {
             // Delete events carry no type here, so the path is first treated as a folder. If no
-            // child node matches, it is taken as a file of the current folder.
+            // child node matches, it is taken as a file of the parent folder.
             var Directory = new DirectoryInfo(e.FullPath);
             var parentNode = FindNodeByPath(Directory.Parent);
 
@@ -126,17 +129,17 @@ namespace PhotoSpeedy.FileSystem
 
                     parentNode.Children.Remove(node);
 
-                    if (nodeBefore is not null)
+                    // Only when the current folder was the deleted one or lay inside it, selection
+                    // moves to the node shown just above the deleted one. This call is not awaited.
+                    if (nodeBefore is not null && !directoryService.DirectoryTree.GetExpandedNodes().Contains(directoryService.CurrentNode))
                     {
-                        // Selection moves to the node shown just above the deleted one. This call
-                        // is not awaited.
                         appCoordinator.ChangeNodeAsync(nodeBefore, true, CancellationToken.None);
                     }
                 });
             }
             else
             {
-                directoryService.CurrentNode?.ImageIterator?.FileDeleted(new FileInfo(e.FullPath));
+                parentNode.ImageIterator?.FileDeleted(new FileInfo(e.FullPath));
             }
         }
 

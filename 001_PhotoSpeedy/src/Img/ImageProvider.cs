@@ -257,8 +257,8 @@ public partial class ImageProvider : ObservableObject
         {
             DispatcherHelper.Invoke(() =>
             {
-                // Hides the progress only if neither this run nor the previous one displayed it.
-                if (!showProgress() && !lastShowProgress.Invoke())
+                // Hides the progress when this run displayed it, or when the previous run did not.
+                if (showProgress() || !lastShowProgress.Invoke())
                 {
                     IsProgressVisible = false;
                 }

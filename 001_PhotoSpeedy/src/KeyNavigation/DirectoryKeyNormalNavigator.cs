@@ -24,6 +24,7 @@ public class DirectoryKeyNormalNavigator : DirectoryKeyNavigatorBase, IDirectory
     private readonly KeystrokeAdder keystrokeAdder = new();
     private readonly AppCoordinator appCoordinator;
     private DirectoryNode? startNode;
+    private DirectoryNode? wordStartNode;
 
 
     public DirectoryKeyNormalNavigator(TreeView treeView, AppCoordinator appCoordinator, CommandOp commandOp, ImageMetadataStore imageMetadataStore, DirectoryService directoryService, DialogService dialogService, MainViewModel mainViewModel, ExportViewModel exportViewModel) : base(treeView)
@@ -253,10 +254,11 @@ public class DirectoryKeyNormalNavigator : DirectoryKeyNavigatorBase, IDirectory
                 exportViewModel.ExportFolderName = SelectedNode!.Name;
                 exportViewModel.ExportImagesFiles = SelectedNode.ImageIterator.ImageFiles.Where(file => file.IsSelected)
                     .ToArray();
-                // If no images are marked, only the current image is exported.
-                if (exportViewModel.ExportImagesFiles.Length == 0)
+                // If no images are marked, only the current image is exported; a folder without
+                // images has none.
+                if (exportViewModel.ExportImagesFiles.Length == 0 && SelectedNode.ImageIterator.Current is { } current)
                 {
-                    exportViewModel.ExportImagesFiles = [SelectedNode.ImageIterator.Current];
+                    exportViewModel.ExportImagesFiles = [current];
                 }
                 dialogService.ShowExportDialog(exportViewModel);
             }
@@ -280,11 +282,13 @@ public class DirectoryKeyNormalNavigator : DirectoryKeyNavigatorBase, IDirectory
         {
             e.Handled = true;
             // Once the keystroke buffer has timed out, a new search word begins, so the search is
-            // anchored at the node selected right now.
+            // anchored at the node selected right now. Every keystroke of the word searches from
+            // that anchor; only F3 goes on from the last match.
             if (keystrokeAdder.TimedOut)
             {
-                startNode = SelectedNode;
+                wordStartNode = SelectedNode;
             }
+            startNode = wordStartNode;
 
             keystrokeAdder.Add(e.Text);
             await SearchNextNode(cancellationToken);
@@ -306,7 +310,7 @@ public class DirectoryKeyNormalNavigator : DirectoryKeyNavigatorBase, IDirectory
             enumerable.Where(node => node.Name.StartsWith(keystrokeAdder.AddedKeys, StringComparison.OrdinalIgnoreCase));
         // When the same key is typed repeatedly, the count picks the n-th node starting with that
         // key. For example, "c","c","c" skips 2 matches and lands on the third "c..." node. The
-        // Skip is relative to startNode, which moves after every match.
+        // Skip is relative to startNode: the node where the word began, or for F3 the last match.
         var nodesStartingWithSameKeyOnly =
             keystrokeAdder.SameKeysOnly ? enumerable.Where(node => node.Name.StartsWith(keystrokeAdder.SameKey, StringComparison.OrdinalIgnoreCase)).Skip(keystrokeAdder.SameKeysCount - 1) : [];
         var nodesContainingSpecialKeys =

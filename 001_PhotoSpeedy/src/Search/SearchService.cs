@@ -90,7 +90,9 @@ namespace PhotoSpeedy.Search
         [RelayCommand]
         private void PreviewLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
-            if (!Directory.Exists(SearchText))
+            // Focus leaving the window, as to the message box below, is let go; else the message
+            // box itself would raise this again.
+            if (e.NewFocus != null && !Directory.Exists(SearchText))
             {
                 MessageBox.Show($"Das Verzeichnis '{SearchText}' existiert nicht.", "Ungültiges Verzeichnis", MessageBoxButton.OK, MessageBoxImage.Error);
                 // Marking the event handled cancels the focus change, so the keyboard stays in the

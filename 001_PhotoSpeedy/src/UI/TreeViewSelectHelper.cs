@@ -50,11 +50,11 @@ namespace PhotoSpeedy.UI {
       if (selectedIndex == -1)
         return;
 
-      // Row height is the most common ActualHeight among containers with exactly one child item.
-      // For example, heights 20, 20 and 24 give 20, and index 15 then gives an offset of 300.
+      // Row height is the most common ActualHeight among collapsed containers, which are one line
+      // high. For example, heights 20, 20 and 24 give 20, and index 15 then gives an offset of 300.
       var d = new SortedLazyList<double, int>();
       foreach (var container in GetAllContainers(treeView)) {
-        if (container.Items.Count == 1) {
+        if (!container.IsExpanded) {
           d[container.ActualHeight]++;
         }
       }

@@ -24,15 +24,18 @@ public class DirectoryTreeTests
     }
 
     [Fact]
-    public void Rename_MovesTheFolderAndKeepsTheCurrentPicture_CancelKeepsTheName()
+    public void Rename_MovesTheFolderWithItsSubfoldersAndCurrentPicture_CancelOrATakenNameKeepsIt()
     {
         var parent = TestFiles.NewFolder().FullName;
         var folder = Path.Combine(parent, "Urlaub");
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "1.jpg"), "");
         File.WriteAllText(Path.Combine(folder, "2.jpg"), "");
+        Directory.CreateDirectory(Path.Combine(folder, "Tag 1"));
+        Directory.CreateDirectory(Path.Combine(parent, "Taken"));
         var node = directoryService.CreateDirectoryNode(new DirectoryInfo(folder));
         node.ImageIterator.MoveNext();
+        node.IsExpanded = true;
 
         node.IsEditing = true;
         node.EditName = "Urlaub 2024";
@@ -44,12 +47,21 @@ public class DirectoryTreeTests
         Assert.True(File.Exists(Path.Combine(renamed, "2.jpg")));
         Assert.Equal("Urlaub 2024", node.Name);
         Assert.Equal(Path.Combine(renamed, "2.jpg"), node.ImageIterator.Current!.FullName);
+        Assert.Equal(Path.Combine(renamed, "Tag 1"), node.Children.Single().DirectoryFullName);
 
         node.IsEditing = true;
         node.EditName = "Other";
         node.CancelEdit();
 
         Assert.Equal("Urlaub 2024", node.EditName);
+        Assert.True(Directory.Exists(renamed));
+
+        // A name another folder already has moves nothing.
+        node.IsEditing = true;
+        node.EditName = "Taken";
+        node.CommitEdit();
+
+        Assert.Equal(renamed, node.DirectoryFullName);
         Assert.True(Directory.Exists(renamed));
     }
 }

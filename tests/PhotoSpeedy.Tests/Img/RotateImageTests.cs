@@ -63,4 +63,19 @@ public class RotateImageTests
         Assert.Equal(ImageOrientation.Normal, reloaded!.Metadata.Orientation);
         Assert.Equal($"64 x 48, {new ExifDate(dateTaken)}", reloaded.ImageInfoString);
     }
+
+    [Fact]
+    public async Task Rotate_OfAFileThatCannotBeWritten_LeavesNothingToUndo()
+    {
+        var folder = TestFiles.NewFolder();
+        File.WriteAllText(Path.Combine(folder.FullName, "kaputt.jpg"), "no picture");
+        var metadataStore = new ImageMetadataStore(NullLogger<ImageMetadataStore>.Instance);
+        var iterator = new ImageIterator(folder);
+        var commandOp = new CommandOp();
+
+        await Assert.ThrowsAsync<TagLib.CorruptFileException>(
+            () => commandOp.DoAsync(new RotateImageCommand(iterator.Current!, metadataStore, iterator), default));
+
+        Assert.False(commandOp.UndoCommandAvailable);
+    }
 }

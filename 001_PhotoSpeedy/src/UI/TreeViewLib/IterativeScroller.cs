@@ -34,6 +34,9 @@ namespace PhotoSpeedy.UI.TreeViewLib {
       var indexCalc = new IndexCalc(indexLast);
       for (int i = 0; i < 10 && !listener.Found; i++) {
         var visibleFirstItem = GetVisibleTreeViewItems().FirstOrDefault();
+        // With no row fully in view there is nothing to correct from.
+        if (visibleFirstItem == null)
+          break;
         var lastIndex = expandedNodes.IndexOf(visibleFirstItem.DataContext as T);
         indexCalc.IndexMet(lastIndex);
         var calcIndex = indexCalc.Index;
@@ -51,10 +54,11 @@ namespace PhotoSpeedy.UI.TreeViewLib {
     }
 
     private static double GetLeafHeight(TreeView treeView) {
-      // SortedLazyList: no sorting needed because it is already sorted
+      // SortedLazyList: no sorting needed because it is already sorted. A collapsed row is one
+      // line high, whatever it holds.
       var d = new SortedLazyList<double, int>();
       foreach (var container in GetAllContainers(treeView)) {
-        if (container.Items.Count == 1) {
+        if (!container.IsExpanded) {
           d[container.ActualHeight]++;
         }
       }

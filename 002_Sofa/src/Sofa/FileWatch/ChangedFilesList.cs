@@ -55,8 +55,7 @@ namespace Sofa.FileWatch
         }
 
         /// <summary>
-        /// Reads fileEventList without taking the monitor, so its output may be stale while a tick
-        /// is running.
+        /// Lists fileEventList under the monitor, so a running tick finishes first.
         /// </summary>
         public void ShowUnprocessedFileEvents( ConcurrentQueue<FileSystemEvent> fileEvents, int settleTimeMs )
         {
@@ -70,8 +69,9 @@ namespace Sofa.FileWatch
             }
 
             logger.Debug( $"File events waiting to settle or not yet collected with {nameof( GetRemoveSettledFiles )}():" );
-            foreach ( var fileEvent in fileEventList )
-                logger.Debug( fileEvent.ToString() );
+            lock ( monitor )
+                foreach ( var fileEvent in fileEventList )
+                    logger.Debug( fileEvent.ToString() );
         }
     }
 }

@@ -39,22 +39,22 @@ public class SettledFileWatcher
         // HandleSettledFiles drain it from another thread at the same time.
         fileWatcher.Created += (_, args) =>
         {
-            ++Detected;
+            Interlocked.Increment(ref detected);
             fileEvents.Enqueue(new FileSystemEvent(args));
         };
         fileWatcher.Changed += (_, args) =>
         {
-            ++Detected;
+            Interlocked.Increment(ref detected);
             fileEvents.Enqueue(new FileSystemEvent(args));
         };
         fileWatcher.Deleted += (_, args) =>
         {
-            ++Detected;
+            Interlocked.Increment(ref detected);
             fileEvents.Enqueue(new FileSystemEvent(args));
         };
         fileWatcher.Renamed += (_, args) =>
         {
-            ++Detected;
+            Interlocked.Increment(ref detected);
             fileEvents.Enqueue(new FileSystemEvent(args));
         };
     }
@@ -70,7 +70,9 @@ public class SettledFileWatcher
 
     // ReSharper disable once EventNeverSubscribedTo.Global
     public event EventHandler<ChangedFileEvent> Deleted = (_, _) => { };
-    public int Detected { get; private set; } = 0;
+    private int detected;
+    // The inner watchers raise events on their own threads, so it is counted atomically.
+    public int Detected => detected;
 
     private bool FilterRejects(ChangedFileEvent fileEvent)
     {

@@ -13,8 +13,9 @@ namespace Sofa.FileWatch.Util
             string filePath = new FileInfo( fileName ).FullName;
             string startPath = new FileInfo( startDir ).FullName;
 
-            // A plain prefix check, so a folder named "C:\data2" also matches a start folder of
+            // Ends at a separator, so a folder named "C:\data2" does not match a start folder of
             // "C:\data".
+            if ( !Path.EndsInDirectorySeparator( startPath ) ) startPath += Path.DirectorySeparatorChar;
             if ( !filePath.StartsWith( startPath, StringComparison.CurrentCultureIgnoreCase ) )
             {
                 throw new Exception( fileName + " is not located in " + startDir + " or in one of the latter's subdirectories" );
