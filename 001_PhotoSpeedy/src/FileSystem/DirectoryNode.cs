@@ -6,13 +6,11 @@ using PhotoSpeedy.Img;
 using Sofa.Util;
 using Sofa.Util.IO;
 
-using DiClass = PhotoSpeedy.FileSystem.DirectoryService;
-
 namespace PhotoSpeedy.FileSystem
 {
     public partial class DirectoryNode : ObservableObject, PhotoSpeedy.UI.TreeViewLib.IExpandableNode<DirectoryNode>
     {
-        private readonly ILogger<DiClass> logger;
+        private readonly ILogger<DirectoryService> logger;
 
         #region Observable Properties
         [ObservableProperty]
@@ -28,7 +26,7 @@ namespace PhotoSpeedy.FileSystem
         private bool isExpanded = false;
         private DirectoryInfo directory;
 
-        public DirectoryNode(DirectoryInfo directory, ILogger<DiClass> logger)
+        public DirectoryNode(DirectoryInfo directory, ILogger<DirectoryService> logger)
         {
             this.logger = logger;
             this.editName = directory.Name;
