@@ -35,7 +35,7 @@ namespace PhotoSpeedy.UI {
       foreach (var currentNode in GetExpandedDirectoryNodes(treeView.Items.Cast<DirectoryNode>())) {
         if (currentNode == node) {
           selectedIndex = flattenedIndex;
-          var item = (TreeViewItem?)await GetContainerFromItemAsync(treeView, currentNode);
+          var item = await GetContainerFromItemAsync(treeView, currentNode);
           if (item != null) {
             item.BringIntoView();
             treeView.UpdateLayout();
@@ -81,7 +81,7 @@ namespace PhotoSpeedy.UI {
       treeView.UpdateLayout();
 
       // Find the TreeViewItem for the node
-      var item = (TreeViewItem?)await GetContainerFromItemAsync(treeView, node);
+      var item = await GetContainerFromItemAsync(treeView, node);
       if (item != null) {
         // Update layout of the item to ensure accurate size and position
         item.UpdateLayout();

@@ -24,7 +24,7 @@ namespace PhotoSpeedy.UI.TreeViewLib {
       }
     }
     public IEnumerator<T> GetEnumerator() {
-      return GetExpandedNodes(((IEnumerable)treeView.Items).Cast<T>()).GetEnumerator();
+      return GetExpandedNodes(treeView.Items.Cast<T>()).GetEnumerator();
     }
     IEnumerator IEnumerable.GetEnumerator() {
       return GetEnumerator();

@@ -48,7 +48,7 @@ namespace PhotoSpeedy.UI.TreeViewLib {
       }
 
       if (listener.Found)
-        ((FrameworkElement)listener.Container).BringIntoView();
+        listener.Container!.BringIntoView();
 
       return listener.Found;
     }

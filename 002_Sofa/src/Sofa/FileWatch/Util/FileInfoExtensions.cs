@@ -22,8 +22,7 @@ namespace Sofa.FileWatch.Util
             }
 
             // With a start folder of C:\a and the file C:\a\b\c.txt, the result is b\c.txt.
-            string result = filePath[startPath.Length..].TrimStart( backslash );
-            return result;
+            return filePath[startPath.Length..].TrimStart( backslash );
         }
     }
 }
