@@ -110,15 +110,15 @@ namespace PhotoSpeedy.FileSystem
         {
             // Delete events carry no type here, so the path is first treated as a folder. If no
             // child node matches, it is taken as a file of the parent folder.
-            var Directory = new DirectoryInfo(e.FullPath);
-            var parentNode = FindNodeByPath(Directory.Parent);
+            var directory = new DirectoryInfo(e.FullPath);
+            var parentNode = FindNodeByPath(directory.Parent);
 
             if (parentNode is null)
             {
                 return;
             }
 
-            var node = FindNodeByPath(Directory, parentNode.Children);
+            var node = FindNodeByPath(directory, parentNode.Children);
             if (node is not null)
             {
                 DispatcherHelper.Invoke(() =>

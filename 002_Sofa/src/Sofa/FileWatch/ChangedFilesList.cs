@@ -61,9 +61,9 @@ namespace Sofa.FileWatch
         {
             var now = System.DateTime.Now;
             logger.Debug( "File events still in queue:" );
-            foreach ( var fileEvent0 in fileEvents )
+            foreach ( var fileSysEvent in fileEvents )
             {
-                var fileEvent = new ChangedFileEvent( fileEvent0 );
+                var fileEvent = new ChangedFileEvent( fileSysEvent );
                 var settled = fileEvent.HasSettled( settleTimeMs, now );
                 logger.Debug( $"settled: {settled}, {fileEvent}" );
             }

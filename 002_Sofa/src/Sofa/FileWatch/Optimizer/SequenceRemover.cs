@@ -25,13 +25,13 @@ namespace Sofa.FileWatch.Optimizer
 
             var fileMoves = new SortedLazyList<string, UpdateEvents>() { DefaultValue = () => new UpdateEvents() };
             foreach ( var updateEvent in updateEvents ) fileMoves[updateEvent.FullPath].Add( updateEvent );
-            foreach ( var fullPath in fileMoves ) fullPath.Value.MarkEvents();
+            foreach ( var pathEvents in fileMoves ) pathEvents.Value.MarkEvents();
             // Returns one event per path, keeping the order in which each path's last event
             // appeared.
-            var updateEvents0 = updateEvents.Where( updateEvent => updateEvent.MostRecent ).Where( updateEvent => updateEvent.Permanent ).ToArray();
+            var lastPermanentEvents = updateEvents.Where( updateEvent => updateEvent.MostRecent ).Where( updateEvent => updateEvent.Permanent ).ToArray();
 
             fileEvents.Clear();
-            foreach ( var updateEvent in updateEvents0 )
+            foreach ( var updateEvent in lastPermanentEvents )
             {
                 // Both paths are set to the same value because moves have already been split into
                 // a delete and a change.
