@@ -1,10 +1,10 @@
 namespace PhotoSpeedy.KeyNavigation;
 public enum ScrollDirection
 {
+    Next,
+    Previous,
     /// <summary>
     /// None means no movement, for keys that should not scroll.
     /// </summary>
-    Next,
-    Previous,
     None,
 }
