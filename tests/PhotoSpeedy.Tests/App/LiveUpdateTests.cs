@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Logging.Testing;
 using PhotoSpeedy.Coordination;
 using PhotoSpeedy.FileSystem;
 using PhotoSpeedy.Helpers;
@@ -10,13 +11,14 @@ namespace PhotoSpeedy.Tests.App;
 public class LiveUpdateTests : IDisposable
 {
     readonly ShutdownHelper shutdownHelper = new();
+    readonly FakeLogger<WatcherService> watcherLogger = new();
     readonly WatcherService watcherService;
     readonly DirectoryService directoryService = new(NullLogger<DirectoryService>.Instance);
 
     public LiveUpdateTests()
     {
         // Joined as the app's container joins them.
-        watcherService = new WatcherService(shutdownHelper, NullLogger<WatcherService>.Instance);
+        watcherService = new WatcherService(shutdownHelper, watcherLogger);
         var metadataStore = new ImageMetadataStore(NullLogger<ImageMetadataStore>.Instance);
         var imageProvider = new ImageProvider(new ImageLoader(new ImageMemoryCache(metadataStore), new ImageFileCache(metadataStore)),
             NullLogger<ImageProvider>.Instance);
@@ -42,8 +44,14 @@ public class LiveUpdateTests : IDisposable
         directoryService.DirectoryTree.Add(node);
         directoryService.CurrentNode = node;
         Assert.Equal(2, node.ImageIterator.ImageFiles.Length); // read now, so only the watchers tell it of changes
-        // The watchers are refreshed once the tree's changes have settled; nothing shows when.
-        await Task.Delay(1000);
+        // The watchers are refreshed once the tree's changes have settled. The service logs the start
+        // just before it enables the watcher, which nothing shows, so a short margin follows.
+        var deadline = DateTime.Now.AddSeconds(15);
+        while (!watcherLogger.Collector.GetSnapshot().Any(record => record.Message.StartsWith("StartWatching")) && DateTime.Now < deadline)
+        {
+            await Task.Delay(50);
+        }
+        await Task.Delay(500);
 
         File.WriteAllText(Path.Combine(folder.FullName, "c.jpg"), "");
         await WaitForAsync(node, ["a.jpg", "b.jpg", "c.jpg"]);
