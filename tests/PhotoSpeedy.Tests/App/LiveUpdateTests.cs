@@ -46,11 +46,7 @@ public class LiveUpdateTests : IDisposable
         Assert.Equal(2, node.ImageIterator.ImageFiles.Length); // read now, so only the watchers tell it of changes
         // The watchers are refreshed once the tree's changes have settled. The service logs the start
         // just before it enables the watcher, which nothing shows, so a short margin follows.
-        var deadline = DateTime.Now.AddSeconds(15);
-        while (!watcherLogger.Collector.GetSnapshot().Any(record => record.Message.StartsWith("StartWatching")) && DateTime.Now < deadline)
-        {
-            await Task.Delay(50);
-        }
+        await WaitUntilAsync(() => watcherLogger.Collector.GetSnapshot().Any(record => record.Message.StartsWith("StartWatching")));
         await Task.Delay(500);
 
         File.WriteAllText(Path.Combine(folder.FullName, "c.jpg"), "");
@@ -64,11 +60,16 @@ public class LiveUpdateTests : IDisposable
     static async Task WaitForAsync(DirectoryNode node, string[] names)
     {
         string[] Names() => node.ImageIterator.ImageFiles.Select(file => file.File.Name).ToArray();
+        await WaitUntilAsync(() => Names().SequenceEqual(names));
+        Assert.Equal(names, Names());
+    }
+
+    static async Task WaitUntilAsync(Func<bool> condition)
+    {
         var deadline = DateTime.Now.AddSeconds(15);
-        while (!Names().SequenceEqual(names) && DateTime.Now < deadline)
+        while (!condition() && DateTime.Now < deadline)
         {
             await Task.Delay(50);
         }
-        Assert.Equal(names, Names());
     }
 }
